@@ -1,0 +1,18 @@
+using nstwcsLib;
+
+namespace CardReader
+{
+	/// <summary>
+	/// The four blocks read from the card.
+	/// </summary>
+	public struct CardData
+	{
+		public ZKDocumentBlock documentBlock;
+
+		public ZKFixedPersoBlock personBlock;
+
+		public ZKVariablePersoBlock vpresonBlock;
+
+		public ZKVariableAdminBlock vadminBlock;
+	}
+}
