@@ -21,7 +21,7 @@ namespace SmartcardLibrary
 	{
 		private static readonly SmartcardManager manager = new SmartcardManager();
 
-		private Thread watch;
+		private volatile int context;
 
 		public event SmartcardStateChangedHandler Changed;
 
@@ -41,23 +41,28 @@ namespace SmartcardLibrary
 		/// </summary>
 		public void resetSContext()
 		{
-			watch = new Thread(Watch);
-			watch.IsBackground = true;
-			watch.Start();
+			HashSet<string> known = Cards();
+			int watch = ++context;
+			Thread thread = new Thread(() => Watch(watch, known));
+			thread.IsBackground = true;
+			thread.Start();
 		}
 
-		private void Watch()
+		/// <summary>
+		/// Raises the changes until the context is reset; a handler may take long, so the context
+		/// is checked before each change.
+		/// </summary>
+		private void Watch(int watch, HashSet<string> known)
 		{
-			HashSet<string> known = Cards();
-			while (watch == Thread.CurrentThread)
+			while (watch == context)
 			{
 				Thread.Sleep(200);
 				HashSet<string> cards = Cards();
-				foreach (string reader in cards.Except(known))
+				foreach (string reader in cards.Except(known).TakeWhile(reader => watch == context))
 				{
 					Changed?.Invoke(SmartcardState.kCardInserted, reader);
 				}
-				foreach (string reader in known.Except(cards))
+				foreach (string reader in known.Except(cards).TakeWhile(reader => watch == context))
 				{
 					Changed?.Invoke(SmartcardState.kCardRemoved, reader);
 				}
