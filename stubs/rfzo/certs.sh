@@ -1,15 +1,16 @@
 #!/usr/bin/env bash
-# Stand-in for the fund's certificates: makes a CA, the stand-in server's certificate for
-# localhost (its CA trusted by Mono through cert-sync --user) and, for each LBO given, a client
-# certificate with subject CN=<LBO>, put with its key into the current user's My store. The
-# client certificate stands in for the one that the real card holds behind its PIN.
+# Stand-in for the fund's certificates: makes a CA (named anew each time, so that Mono's trust store
+# takes the new one), the stand-in server's certificate for localhost (its CA trusted by Mono
+# through cert-sync --user) and, for each LBO given, a client certificate with subject CN=<LBO>,
+# put with its key into the current user's My store. The client certificate stands in for the one
+# that the real card holds behind its PIN.
 # Usage: certs.sh LBO...
 set -e
 cd "$(dirname "$0")"
 mkdir -p certs
 cd certs
 if [ ! -f ca.pem ]; then
-	openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=RFZO stand-in CA" -keyout ca.key -out ca.pem 2>/dev/null
+	openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=RFZO stand-in CA $(date +%s)" -keyout ca.key -out ca.pem 2>/dev/null
 	openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout server.key -out server.csr 2>/dev/null
 	openssl x509 -req -in server.csr -CA ca.pem -CAkey ca.key -CAcreateserial -days 3650 -out server.pem \
 		-extfile <(printf 'subjectAltName=DNS:localhost\nextendedKeyUsage=serverAuth') 2>/dev/null

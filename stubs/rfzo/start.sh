@@ -4,12 +4,15 @@
 set -e
 cd "$(dirname "$0")"
 [ -f certs/server.pem ] || bash certs.sh $(python3 -c 'import json; print(" ".join(p["lbo"] for p in json.load(open("register.json")).values()))')
-if ! { [ -f certs/server.pid ] && kill -0 "$(cat certs/server.pid)" 2>/dev/null; }; then
+listening() {
+	(exec 3<>/dev/tcp/localhost/18080) 2>/dev/null && (exec 3<>/dev/tcp/localhost/18443) 2>/dev/null
+}
+if ! listening; then
 	nohup python3 server.py >certs/server.log 2>&1 &
 	echo $! >certs/server.pid
 fi
 for i in $(seq 50); do
-	(exec 3<>/dev/tcp/localhost/18080) 2>/dev/null && (exec 3<>/dev/tcp/localhost/18443) 2>/dev/null && exit 0
+	listening && exit 0
 	sleep 0.2
 done
 echo "rfzo: the stand-in server did not start, see stubs/rfzo/certs/server.log" >&2
