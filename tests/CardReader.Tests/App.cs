@@ -129,7 +129,6 @@ namespace CardReader.Tests
 
 		public void Dispose()
 		{
-			Directory.Delete(Path.GetDirectoryName(card), true);
 			Ui(() =>
 			{
 				foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
@@ -139,6 +138,7 @@ namespace CardReader.Tests
 				return 0;
 			});
 			closed.WaitOne(10000);
+			Directory.Delete(Path.GetDirectoryName(card), true);
 		}
 	}
 }

@@ -33,6 +33,7 @@ namespace CardReader.Tests
 				app.Insert("neregistrovana");
 				app.Click("button1");
 				Assert.Equal("Грешка приликом читања података са РФЗО сервиса\nСертификат се не налази у складишту.", app.Message());
+				App.Wait(() => app.Enabled("button1"));
 				Assert.Equal("Ана", app.Text("textBoxIme"));
 			}
 		}
