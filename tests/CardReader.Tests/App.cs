@@ -66,7 +66,7 @@ namespace CardReader.Tests
 			});
 			Wait(() => Application.OpenForms.OfType<MainForm>().Any());
 			Form = Application.OpenForms.OfType<MainForm>().First();
-			// Showing the form may create its window anew, so it takes calls once Load has run.
+			// The card reader is watched once Load has run init().
 			Wait(() => Form.IsHandleCreated && Field("manager") != null);
 		}
 

@@ -1,4 +1,5 @@
-using System.Drawing;
+using System;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -21,11 +22,12 @@ namespace CardReader.Tests
 		{
 			using (App app = new App())
 			{
-				System.IAsyncResult call = app.Form.BeginInvoke((MethodInvoker)(() => typeof(MainForm).GetMethod("WndProc", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-					.Invoke(app.Form, new object[] { Message.Create(app.Form.Handle, 274, (System.IntPtr)1001, System.IntPtr.Zero) })));
+				// The system menu's About entry sends WM_SYSCOMMAND with its ID to the window.
+				IAsyncResult call = app.Form.BeginInvoke((MethodInvoker)(() => typeof(MainForm).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+					.Invoke(app.Form, new object[] { Message.Create(app.Form.Handle, MainForm.WM_SYSCOMMAND, (IntPtr)MainForm._AboutSysMenuID, IntPtr.Zero) })));
 				App.Wait(() => app.Dialog("About") != null && app.Ui(() => app.Dialog("About").Visible));
 				Form about = app.Dialog("About");
-				Assert.Contains("CardReader", app.Ui(() => about.Controls["labelName"].Text));
+				Assert.Equal("CardReader\nВерзија 2.0.0.0", app.Ui(() => about.Controls["labelName"].Text));
 				app.Ui(() => { ((Button)about.Controls["buttonOk"]).PerformClick(); return 0; });
 				app.Form.EndInvoke(call);
 			}
