@@ -1,9 +1,9 @@
 #!/usr/bin/env bash
 # Starts the stand-in of the fund's services (server.py) in the background, unless it runs, after
-# making the certificates for the persons of the register (certs.sh) on the first start.
+# making the client certificates of the persons of the register (certs.sh).
 set -e
 cd "$(dirname "$0")"
-[ -f certs/server.pem ] || bash certs.sh $(python3 -c 'import json; print(" ".join(p["lbo"] for p in json.load(open("register.json")).values()))')
+bash certs.sh $(python3 -c 'import json; print(" ".join(p["lbo"] for p in json.load(open("register.json")).values()))')
 listening() {
 	(exec 3<>/dev/tcp/localhost/18080) 2>/dev/null && (exec 3<>/dev/tcp/localhost/18443) 2>/dev/null
 }
