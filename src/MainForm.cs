@@ -931,6 +931,10 @@ namespace CardReader
 			{
 				printDialog.AllowSomePages = false;
 				printDialog.ShowHelp = false;
+				if (printFont != null)
+				{
+					printFont.Dispose();
+				}
 				printFont = new Font("Verdana", 10f);
 				pd.PrintPage += pd_PrintPage;
 				printDialog.Document = pd;
