@@ -1425,13 +1425,14 @@ namespace CardReader
 			BackgroundWorker backgroundWorker = sender as BackgroundWorker;
 			backgroundWorker.ReportProgress(0);
 			X509Store x509Store = null;
+			kzows.KzoClient kzoClient = null;
 			try
 			{
 				string argument = docReadService.ReadZKDocumentData().CardID;
 				string text = docReadService.ReadZKFixedPersoData().InsurantNumber;
 				x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				x509Store.Open(OpenFlags.ReadOnly);
-				kzows.KzoClient kzoClient = new kzows.KzoClient();
+				kzoClient = new kzows.KzoClient();
 				X509Certificate2Collection x509Certificate2Collection = x509Store.Certificates.Find(X509FindType.FindBySubjectName, text, validOnly: false);
 				if (x509Certificate2Collection != null && x509Certificate2Collection.Count > 0)
 				{
@@ -1456,6 +1457,10 @@ namespace CardReader
 				if (x509Store != null)
 				{
 					x509Store.Close();
+				}
+				if (kzoClient != null)
+				{
+					kzoClient.Abort();
 				}
 			}
 		}
