@@ -1295,8 +1295,8 @@ namespace CardReader
 		/// <summary>
 		/// The smartcard manager raises this callback, and the form is touched only through Invoke.
 		/// Events that arrive while any worker is busy are dropped, so an insert or remove during a
-		/// job is not acted on. Exceptions are swallowed so a failed reader event does not escape
-		/// into the manager.
+		/// job is not acted on. A failed reader event is shown on the status line, and no exception
+		/// escapes into the manager.
 		/// </summary>
 		private void SCardStateChanged(SmartcardState e, string readerName)
 		{
@@ -1348,8 +1348,18 @@ namespace CardReader
 						break;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				try
+				{
+					Invoke(new Action(() =>
+					{
+						setMessage("Грешка при читању картице. " + ex.Message, Color.Red);
+					}));
+				}
+				catch (Exception)
+				{
+				}
 			}
 		}
 		/// <summary>
