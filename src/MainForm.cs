@@ -807,8 +807,6 @@ namespace CardReader
 			textBoxPrezimeNosiocaLatin.Text = (cd.vadminBlock.CarrierLastNameLatinSpecified ? cd.vadminBlock.CarrierLastNameLatin : null);
 			textBoxLboNosica.Text = (cd.vadminBlock.CarrierInsurantNumberSpecified ? cd.vadminBlock.CarrierInsurantNumber : null);
 			textBoxJmbgNosioca.Text = (cd.vadminBlock.CarrierIdNumberSpecified ? cd.vadminBlock.CarrierIdNumber : null);
-			DateTime now = DateTime.Now;
-			now.ToString("dd.MM.yyyy.");
 			// The L1 tag and an empty printMessage mark the data as read from the card. An empty
 			// printMessage, unlike null, allows printing.
 			version = "L1.v2.0";
@@ -863,8 +861,7 @@ namespace CardReader
 			// The printout shows the carrier section only when this is true. The service sends the
 			// family-member flag as the text "Да".
 			carrierFamilyMemberSpecified = ir.clanPorodice == "Да";
-			DateTime now = DateTime.Now;
-			string text = now.ToString("dd.MM.yyyy.");
+			string text = DateTime.Now.ToString("dd.MM.yyyy.");
 			// A non-empty printMessage prints a line stating the data comes from the service as of
 			// today.
 			printMessage = "Подаци су приказани на основу стања РФЗО сервиса на дан " + text;
@@ -1245,8 +1242,7 @@ namespace CardReader
 			str = printMessage;
 			num = num4;
 			ev.Graphics.DrawString(str, printFont, Brushes.Black, num, num2 += num3, format);
-			Image logo_ = Resources.logo_;
-			ev.Graphics.DrawImage(logo_, num4, 20f, 200f, 70f);
+			ev.Graphics.DrawImage(Resources.logo_, num4, 20f, 200f, 70f);
 			// The version tag (L1, L2, L3 or the file version) is printed at the bottom right and
 			// shows where the data came from.
 			str = version;
@@ -1369,7 +1365,6 @@ namespace CardReader
 		/// </summary>
 		private void job1(object sender, DoWorkEventArgs e)
 		{
-			object argument = e.Argument;
 			BackgroundWorker backgroundWorker = sender as BackgroundWorker;
 			backgroundWorker.ReportProgress(0);
 			// CardData is filled field by field and passed along with each progress report. A
