@@ -1723,10 +1723,8 @@ namespace CardReader
 		private void setSystemMenu()
 		{
 			IntPtr systemMenu = GetSystemMenu(base.Handle, bRevert: false);
-			// Flags 3072 are MF_BYPOSITION (1024) plus MF_SEPARATOR (2048), so this inserts a
-			// separator at position 5 of the system menu. The About entry then goes at position 6,
-			// directly below it.
-			InsertMenu(systemMenu, 5, 3072, 0, string.Empty);
+			// A separator at position 5 of the system menu, and the About entry directly below it.
+			InsertMenu(systemMenu, 5, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
 			InsertMenu(systemMenu, 6, MF_BYPOSITION, _AboutSysMenuID, "About...");
 		}
 
