@@ -861,10 +861,10 @@ namespace CardReader
 			// The printout shows the carrier section only when this is true. The service sends the
 			// family-member flag as the text "Да".
 			carrierFamilyMemberSpecified = ir.clanPorodice == "Да";
-			string text = DateTime.Now.ToString("dd.MM.yyyy.");
+			string today = DateTime.Now.ToString("dd.MM.yyyy.");
 			// A non-empty printMessage prints a line stating the data comes from the service as of
 			// today.
-			printMessage = "Подаци су приказани на основу стања РФЗО сервиса на дан " + text;
+			printMessage = "Подаци су приказани на основу стања РФЗО сервиса на дан " + today;
 			version = "L3.v2.0";
 		}
 
@@ -953,9 +953,9 @@ namespace CardReader
 			List<string> list = new List<string>();
 			while (message.Length > maxWordLength)
 			{
-				int num = message.LastIndexOf(' ', maxWordLength);
-				list.Add(message.Substring(0, num));
-				message = message.Substring(num + 1, message.Length - (num + 1));
+				int space = message.LastIndexOf(' ', maxWordLength);
+				list.Add(message.Substring(0, space));
+				message = message.Substring(space + 1, message.Length - (space + 1));
 			}
 			list.Add(message);
 			return list.ToArray();
@@ -967,11 +967,11 @@ namespace CardReader
 		/// </summary>
 		private void DrawLongLine(float xPos, ref float yPos, float yInc, string line, PrintPageEventArgs ev, StringFormat sf)
 		{
-			string[] array = SplitLongWords(line, 55);
-			for (int i = 0; i < array.Length; i++)
+			string[] rows = SplitLongWords(line, 55);
+			for (int i = 0; i < rows.Length; i++)
 			{
-				ev.Graphics.DrawString(array[i], printFont, Brushes.Black, xPos, yPos, sf);
-				yPos = ((i == array.Length - 1) ? yPos : (yPos + yInc));
+				ev.Graphics.DrawString(rows[i], printFont, Brushes.Black, xPos, yPos, sf);
+				yPos = ((i == rows.Length - 1) ? yPos : (yPos + yInc));
 			}
 		}
 
@@ -1433,28 +1433,28 @@ namespace CardReader
 			kzows.KzoClient kzoClient = null;
 			try
 			{
-				string argument = docReadService.ReadZKDocumentData().CardID;
-				string text = docReadService.ReadZKFixedPersoData().InsurantNumber;
+				string cardId = docReadService.ReadZKDocumentData().CardID;
+				string insurantNumber = docReadService.ReadZKFixedPersoData().InsurantNumber;
 				x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
 				x509Store.Open(OpenFlags.ReadOnly);
 				kzoClient = new kzows.KzoClient();
-				X509Certificate2Collection x509Certificate2Collection = x509Store.Certificates.Find(X509FindType.FindBySubjectName, text, validOnly: false);
-				if (x509Certificate2Collection != null && x509Certificate2Collection.Count > 0)
+				X509Certificate2Collection certificates = x509Store.Certificates.Find(X509FindType.FindBySubjectName, insurantNumber, validOnly: false);
+				if (certificates != null && certificates.Count > 0)
 				{
-					kzoClient.ClientCredentials.ClientCertificate.Certificate = x509Certificate2Collection[0];
-					e.Result = kzoClient.GetInsuranceData(argument);
+					kzoClient.ClientCredentials.ClientCertificate.Certificate = certificates[0];
+					e.Result = kzoClient.GetInsuranceData(cardId);
 					return;
 				}
 				// Throwing here makes the error reach job2Completed through e.Error.
 				throw new CardException("Сертификат се не налази у складишту.");
 			}
-			catch (COMException ex2)
+			catch (COMException ex)
 			{
-				throw new Exception("Није могуће прочитати картицу.", ex2);
+				throw new Exception("Није могуће прочитати картицу.", ex);
 			}
-			catch (EndpointNotFoundException ex3)
+			catch (EndpointNotFoundException ex)
 			{
-				throw new Exception("Сервис није доступан.", ex3);
+				throw new Exception("Сервис није доступан.", ex);
 			}
 			finally
 			{
@@ -1520,9 +1520,9 @@ namespace CardReader
 			{
 				throw new Exception("Није могуће прочитати картицу", inner);
 			}
-			catch (EndpointNotFoundException inner2)
+			catch (EndpointNotFoundException inner)
 			{
-				 throw new Exception("Сервис није доступан", inner2);
+				 throw new Exception("Сервис није доступан", inner);
 			}
 			finally
 			{
