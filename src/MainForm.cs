@@ -700,7 +700,7 @@ namespace CardReader
 			printDialog.UseEXDialog = true;
 			toolStripStatusLabel1.Name = "toolStripStatusLabel1";
 			resources.ApplyResources(toolStripStatusLabel1, "toolStripStatusLabel1");
-			statusStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[4]
+			statusStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[]
 			{
 				toolStripProgressBar,
 				toolStripStatusLabel1,
@@ -1511,7 +1511,7 @@ namespace CardReader
 			{
 				string cardId = docReadService.ReadZKDocumentData().CardID;
 				string insurantNumber = docReadService.ReadZKFixedPersoData().InsurantNumber;
-				using (CardReader.doews.ServiceDOEClient serviceDOEClient = new CardReader.doews.ServiceDOEClient())
+				using (doews.ServiceDOEClient serviceDOEClient = new doews.ServiceDOEClient())
 				{
 					e.Result = serviceDOEClient.GetDateOfExpiry(cardId, insurantNumber);
 				}
