@@ -11,7 +11,7 @@ namespace CardReader
 
 		public ZKFixedPersoBlock personBlock;
 
-		public ZKVariablePersoBlock vpresonBlock;
+		public ZKVariablePersoBlock vpersoBlock;
 
 		public ZKVariableAdminBlock vadminBlock;
 	}

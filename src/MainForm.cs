@@ -786,8 +786,8 @@ namespace CardReader
 			textBoxStan.Text = (cd.vadminBlock.ApartmentSpecified ? cd.vadminBlock.Apartment : null);
 			carrierFamilyMemberSpecified = cd.vadminBlock.CarrierFamilyMemberSpecified;
 			textBoxDatumVazenja.Text = cd.documentBlock.DateOfExpiry.ToString("dd.MM.yyyy.");
-			textBoxOverenaDo.Text = (cd.vpresonBlock.DateOfExpirySpecified ? cd.vpresonBlock.DateOfExpiry.ToString("dd.MM.yyyy.") : null);
-			textBoxTrajnaOvera.Text = ((cd.vpresonBlock.Permanent != 0) ? "Да" : "Не");
+			textBoxOverenaDo.Text = (cd.vpersoBlock.DateOfExpirySpecified ? cd.vpersoBlock.DateOfExpiry.ToString("dd.MM.yyyy.") : null);
+			textBoxTrajnaOvera.Text = ((cd.vpersoBlock.Permanent != 0) ? "Да" : "Не");
 			textBoxDatumIzdavanja.Text = cd.documentBlock.DateOfIssue.ToString("dd.MM.yyyy.");
 			textBoxOsnovOsiguranja.Text = cd.vadminBlock.InsuranceBasisRZZO;
 			textBoxOsnovOznaka.Text = cd.vadminBlock.InsuranceBasisRZZOCode;
@@ -1374,7 +1374,7 @@ namespace CardReader
 			backgroundWorker.ReportProgress(1, result);
 			result.personBlock = docReadService.ReadZKFixedPersoData();
 			backgroundWorker.ReportProgress(2, result);
-			result.vpresonBlock = docReadService.ReadZKVariablePersoData();
+			result.vpersoBlock = docReadService.ReadZKVariablePersoData();
 			backgroundWorker.ReportProgress(3, result);
 			result.vadminBlock = docReadService.ReadZKVariableAdminData();
 			backgroundWorker.ReportProgress(5, result);
